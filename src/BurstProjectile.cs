@@ -1,0 +1,8 @@
+/*
+ * Declares a Projectile subtype that adds no members of its own.
+ */
+using UnityEngine;
+
+public class BurstProjectile : Projectile
+{
+}
