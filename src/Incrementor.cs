@@ -13,7 +13,7 @@ public class Incrementor : PropertyAttribute
     public int mySelection = 0;
 
     // Constructor
-    public Incrementor(string varName, string floatName, bool isRotation)
+    public Incrementor(string varName, string floatName, bool isRotation = false)
     {
         variableName = varName;
         this.floatName = floatName;

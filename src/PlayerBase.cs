@@ -910,7 +910,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
            
         }
 
-        ItemDisplays.itemDisplay.RemoveItem(activeItemNum);
+        ItemDisplays.itemDisplay.RemoveItem(slotIndex);
     }
 
     /// <summary>

@@ -34,7 +34,8 @@ public class Projectile : MonoBehaviour {
 
       PlayerBase pb = collision.GetComponent<PlayerBase>();
       float originalHealth = pb.playerHealth;
-      bool killed = pb.DoDamage(damage, pb);
+      PhotonView ownerView = PhotonView.Find(OwnerViewID);
+      bool killed = pb.DoDamage(damage, ownerView ? ownerView.GetComponent<PlayerBase>() : null);
 
       pb.photonView.RPC("ProjectileHit", RpcTarget.AllBuffered, this.projectileID, playerView.ViewID,OwnerViewID, killed);
 

@@ -39,3 +39,9 @@ public class Wand {
   public float chargeCost;
   public float chargeRate;
 }
+
+public enum WandType { Beam, Scatter, Orb, Burst }
+
+public enum WandSubType { Manual, Auto, Charged }
+
+public enum Rarity { Common, Normal, Unique, Super }

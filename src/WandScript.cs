@@ -159,7 +159,7 @@ public class WandScript : ItemScript {
 
     //set spell count per wand
     switch (wand.type) {
-      case WandType.Spread:
+      case WandType.Scatter:
         wand.spellNum = 15;
         break;
       case WandType.Burst:
