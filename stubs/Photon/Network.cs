@@ -108,17 +108,17 @@ namespace Photon.Pun {
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation) =>
       Spawn(prefabName, position, rotation, 0);
 
-    /// <summary>Makes the prefab in every client's scene under one new view id; the owner 0 is the room.</summary>
+    /// <summary>Makes the prefab in every client's scene under new view ids (one a view); the owner 0 is the room.</summary>
     static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int owner) {
       Client local = Local;
       Room room = local.room;
-      int id = room.nextViewID++;
-      room.viewOwners[id] = owner;
       GameObject prefab = prefabs[prefabName];
+      int id = room.nextViewID, count = prefab.GetComponentsInChildren<PhotonView>().Length;
+      room.nextViewID += count;
+      for (int i = 0; i < count; i++) room.viewOwners[id + i] = owner;
       Func<Client, GameObject> make = c => UnityEngine.Object.Clone(prefab, c.scene, go => {
-        PhotonView v = go.GetComponent<PhotonView>();
-        v.ViewID = id;
-        v.ownerActor = owner;
+        PhotonView[] views = go.GetComponentsInChildren<PhotonView>();
+        for (int i = 0; i < views.Length; i++) { views[i].ViewID = id + i; views[i].ownerActor = owner; }
       }, null, t => { t.position = position; t.rotation = rotation; });
       room.Send(local, id, true, c => make(c));
       return make(local);

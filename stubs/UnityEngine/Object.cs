@@ -12,7 +12,7 @@ namespace UnityEngine {
   public enum HideFlags { None = 0, HideInHierarchy = 1 }
 
   public class Object {
-    public string name;
+    public virtual string name { get; set; }
     public HideFlags hideFlags;
     internal bool destroyed;
     static int count;
@@ -92,7 +92,7 @@ namespace UnityEngine {
       return copy;
     }
 
-    static bool IsSerializableClass(Type t) => t.IsClass && t != typeof(string) && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t);
+    static bool IsSerializableClass(Type t) => t.IsClass && t.IsSerializable && t.Assembly != typeof(object).Assembly;
 
     /// <summary>As the serializer does: null public lists, arrays and serializable classes become empty ones.</summary>
     internal static void FillSerialized(object o) {
@@ -111,8 +111,9 @@ namespace UnityEngine {
       else Scene.DestroyNow(obj);
     }
 
-    public static T FindObjectOfType<T>() where T : Object =>
-      Scene.current?.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+    public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+    public static T[] FindObjectsOfType<T>() where T : Object =>
+      Scene.current?.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray() ?? new T[0];
   }
 
   public sealed class GameObject : Object {
@@ -178,6 +179,7 @@ namespace UnityEngine {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
     public string tag => gameObject.tag;
+    public override string name { get => gameObject.name; set => gameObject.name = value; }
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
   }
