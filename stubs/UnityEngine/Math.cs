@@ -80,9 +80,11 @@ namespace UnityEngine {
       get {
         Quaternion q = Normalized();
         float sx = 2 * (q.w * q.x - q.y * q.z);
-        float ex = MathF.Abs(sx) >= 1 ? MathF.CopySign(90, sx) : MathF.Asin(sx) * Mathf.Rad2Deg;
-        float ey = MathF.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
-        float ez = MathF.Atan2(2 * (q.w * q.z + q.x * q.y), 1 - 2 * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg;
+        // At a pitch of ±90 only y and z together are known: the engine puts all of it in y.
+        bool gimbal = MathF.Abs(sx) >= 0.999999f;
+        float ex = gimbal ? MathF.CopySign(90, sx) : MathF.Asin(sx) * Mathf.Rad2Deg;
+        float ey = gimbal ? 2 * MathF.Atan2(q.y, q.w) * Mathf.Rad2Deg : MathF.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
+        float ez = gimbal ? 0 : MathF.Atan2(2 * (q.w * q.z + q.x * q.y), 1 - 2 * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg;
         return new(Wrap(ex), Wrap(ey), Wrap(ez));
       }
     }

@@ -136,7 +136,8 @@ namespace UnityEngine {
         if (body.isKinematic) continue;
         if (body.useGravity) body.velocity += gravity * Time.deltaTime;
         Transform t = body.transform;
-        Collider own = body.GetComponent<Collider>();
+        // A trigger holds nothing up: a body with none but triggers lands on its centre.
+        Collider own = body.gameObject.GetComponents<Collider>().FirstOrDefault(c => !c.isTrigger);
         float bottom = own ? own.Bounds().min.y - t.position.y : 0;
         Vector3 p = t.position + body.velocity * Time.deltaTime;
         float ground = body.velocity.y < 0 ? Ground(body.gameObject, p, t.position.y + bottom, p.y + bottom) : float.NaN;
