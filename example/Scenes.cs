@@ -63,16 +63,6 @@ public static class Scenes {
     pin.SetActive(false);
     (map.GetComponent<MapScript>().mapCamera, map.GetComponent<MapScript>().pin) = (mapCamera, pin.transform);
 
-    var circle = Make("Storm Circle", null);
-    circle.transform.position = new Vector3(0, -150, 0);
-    circle.transform.localScale = new Vector3(1500, 100, 1500);
-    var zone = Make("Storm Zone", circle.transform, typeof(BoxCollider), typeof(PhotonView), typeof(CircleScript));
-    (zone.GetComponent<BoxCollider>().isTrigger, zone.GetComponent<BoxCollider>().size) = (true, new Vector3(1, 10, 1));
-    zone.GetComponent<PhotonView>().ViewID = 1;
-    var smog = Make("Smog", null);
-    smog.SetActive(false);
-    (zone.GetComponent<CircleScript>().stormTimes, zone.GetComponent<CircleScript>().smog) = (new() { 125, 90, 60 }, smog);
-
     var manager = Make("Game Manager", null);
     manager.tag = "Game Manager";
     var canvases = Add<CanvasHandler>(manager);
@@ -105,6 +95,16 @@ public static class Scenes {
       ((RectTransform)slots[i].transform).anchoredPosition = new Vector2(-240 + 50 * i, 40);
     }
     Add<ItemDisplays>(inventory).slots = slots;
+
+    var circle = Make("Storm Circle", null);
+    circle.transform.position = new Vector3(0, -150, 0);
+    circle.transform.localScale = new Vector3(1500, 100, 1500);
+    var zone = Make("Storm Zone", circle.transform, typeof(BoxCollider), typeof(PhotonView), typeof(CircleScript));
+    (zone.GetComponent<BoxCollider>().isTrigger, zone.GetComponent<BoxCollider>().size) = (true, new Vector3(1, 10, 1));
+    zone.GetComponent<PhotonView>().ViewID = 1;
+    var smog = Make("Smog", null);
+    smog.SetActive(false);
+    (zone.GetComponent<CircleScript>().stormTimes, zone.GetComponent<CircleScript>().smog) = (new() { 125, 90, 60 }, smog);
 
     Add<GameGenerator>(Make("Game Generator", null)).generator = new Generator {
       playerTextures = new(p.skins), hairStyles = new(p.hairStyles), hairColors = new(p.hairColors), builderWandTextures = new(p.builderTextures),

@@ -34,7 +34,7 @@ public class World {
     var room = new Room();
     var worlds = Enumerable.Range(0, clients).Select(_ => new World { scene = Scenes.Game(P) }).ToArray();
     foreach (var w in worlds) {
-      Object.FindObjectOfType<StartMatch>().enabled = false;
+      w.Find<StartMatch>().enabled = false;
       room.Join(w.scene);
     }
     for (int i = 0; i < clients; i++)

@@ -50,8 +50,11 @@ namespace UnityEngine.SceneManagement {
     void Frame() {
       current = this;
       frameCount++;
-      beforeFrame?.Invoke(this);
-      foreach (var b in Behaviours()) if (!b.started) { b.started = true; MonoBehaviour.Call(b, "Start"); }
+      // Start comes before the network dispatch (as in the engine), and again for what the messages made.
+      for (int pass = 0; pass < 2; pass++) {
+        foreach (var b in Behaviours()) if (!b.started) { b.started = true; MonoBehaviour.Call(b, "Start"); }
+        if (pass == 0) beforeFrame?.Invoke(this);
+      }
       Physics.Simulate(this);
       Send("Update");
       foreach (var a in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToArray()) a.Fire(frameCount);

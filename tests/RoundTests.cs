@@ -1,0 +1,186 @@
+using System;
+using System.Linq;
+using Photon.Pun;
+using Photon.Realtime;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RoundTests {
+  static Scene[] S(World[] w) => w.Select(x => x.scene).ToArray();
+
+  static void Until(Func<bool> done, params Scene[] s) {
+    for (int i = 0; i < 1500 && !done(); i++) Play.Frames(1, s);
+  }
+
+  /// <summary>A casts at B until B is down.</summary>
+  static void DefeatB(World[] w) {
+    for (int i = 0; i < 60 && w[1].player.playerHealth > 0; i++) {
+      Play.Tap(w[0].scene, "Fire1", S(w));
+      Play.Frames(1, S(w));
+    }
+    Play.Frames(2, S(w));
+  }
+
+  static string Texts(World w, Func<(TMPro.TMP_Text, TMPro.TMP_Text)> texts) => w.In(() => texts().Item1.text + texts().Item2.text);
+
+  /// <summary>A game scene with its match start held back and the given storm times, in the room if any.</summary>
+  static World Game(Room room, params int[] times) {
+    MapScript.toggleMap = false;
+    var w = new World { scene = Scenes.Game(World.P) };
+    w.In(() => Object.FindObjectOfType<StartMatch>().enabled = false);
+    if (times.Length > 0) w.Find<CircleScript>().stormTimes = times.ToList();
+    room?.Join(w.scene);
+    return w;
+  }
+
+  static PlayerBase Spawn(World w, float x, float z = 0) => w.player = w.In(() => PhotonNetwork.IsConnected
+    ? PhotonNetwork.Instantiate("player", new Vector3(x, 1, z), Quaternion.identity)
+    : Object.Instantiate(World.P.player, new Vector3(x, 1, z), Quaternion.identity)).GetComponent<PlayerBase>();
+
+  [Fact]
+  public void ProjectilesHitTheVictimOnItsClientAndTheKillCountsForTheCaster() {
+    var w = World.Room(3);
+    var wand = w[0].PickUp(0);
+    Play.Tap(w[0].scene, "Fire1", S(w));
+    Play.Frames(15, S(w));
+    Assert.Equal(100 - wand.wand.damage, w[1].player.playerHealth);
+    Assert.All(w, x => Assert.Empty(x.In(() => GameObject.FindGameObjectsWithTag("Projectile"))));
+    DefeatB(w);
+    Assert.Equal(new[] { "11", "00", "00" }, w.Select(x => Texts(x, () => {
+      var d = Object.FindObjectOfType<DefeatedCounterDisplay>();
+      return (d.defeatedPlayersCountGameplayText, d.defeatedPlayersCountSpectatorText);
+    })));
+  }
+
+  [Fact]
+  public void DefeatedPlayerDropsHisItemsAndSpectatesWhoHitHim() {
+    var w = World.Room(3);
+    var held = w[1].In(() => PhotonNetwork.InstantiateSceneObject("Wands/Burst Wand", new Vector3(0, 0, 10), Quaternion.identity)).GetComponent<WandScript>();
+    w[1].Frames(1);
+    w[1].Tap(KeyCode.R);
+    w[0].PickUp(0);
+    DefeatB(w);
+    Assert.False(held.pickedUp);
+    Assert.Null(held.transform.parent);
+    Assert.False((bool)w[1].In(() => PhotonNetwork.LocalPlayer.CustomProperties["remaining"]));
+    Assert.True(w[1].player.GetComponent<Animator>().GetBool("Defeat"));
+    Play.Seconds(3.2f, S(w));
+    var canvases = w[1].Find<CanvasHandler>();
+    Assert.True(canvases.spectatorCanvas.activeSelf && !canvases.gameplayCanvas.activeSelf);
+    var a = w[1].In(() => Object.FindObjectsOfType<PlayerBase>().Single(p => p.photonView.OwnerActorNr == 1)).transform;
+    var pivot = w[1].In(() => GameObject.FindGameObjectWithTag("Camera Pivot")).transform;
+    Assert.Equal(a.position + Vector3.up, pivot.position);
+    var cam = pivot.GetChild(0);
+    Assert.Equal((a.position - cam.position).normalized, cam.forward);
+    Assert.All(w, x => Assert.Equal(2, x.In(Object.FindObjectsOfType<PlayerBase>).Length));
+  }
+
+  [Fact]
+  public void LastOneStandingWinsAndEveryoneReturnsToTheLauncher() {
+    var w = World.Room(2);
+    string Remaining(World x) => Texts(x, () => {
+      var d = Object.FindObjectOfType<PlayersRemainingDisplay>();
+      return (d.playersRemainingGameplayText, d.playersRemainingSpectatorText);
+    });
+    Assert.All(w, x => Assert.Equal("22", Remaining(x)));
+    foreach (var x in w) x.Tap(0);
+    w[0].PickUp(0);
+    DefeatB(w);
+    Assert.All(w, x => Assert.Equal("11", Remaining(x)));
+    Assert.All(w, x => Assert.True(x.Find<RoundOverDisplay>().IsRoundOver()));
+    Play.Seconds(3.1f, S(w));
+    Assert.All(w, x => {
+      Assert.True(x.Find<CanvasHandler>().gameoverCanvas.activeSelf);
+      Assert.True(x.In(() => Cursor.visible && Cursor.lockState == CursorLockMode.None));
+    });
+    Assert.StartsWith("#1", w[0].Find<RoundOverDisplay>().resultText.text);
+    Assert.StartsWith("Sorry you lost", w[1].Find<RoundOverDisplay>().resultText.text);
+    var a = w[0].player;
+    for (int i = 0; i < 2; i++) {
+      Assert.False(w[0].In(() => a.DoDamage(200)));
+      Assert.Equal(100, a.playerHealth);
+      if (i == 0) Play.Seconds(30, S(w));
+    }
+    Assert.All(w, x => {
+      Assert.Equal("Launcher", x.scene.name);
+      Assert.False(x.In(() => PhotonNetwork.IsConnected));
+      Assert.NotNull(x.Find<LobbyPanelHandler>());
+    });
+  }
+
+  [Fact]
+  public void StormCountsDownThenShrinksThreeTimesEachInsideTheLast() {
+    var w = Game(null, 65, 5, 1, 1);
+    var d = w.Find<CircleTimeDisplay>();
+    var circle = w.Find<CircleScript>().transform.parent;
+    w.Frames(3);
+    Assert.Equal("1:04", d.circleTimerGameplayText.text);
+    w.Seconds(60);
+    Assert.Equal("0:04", d.circleTimerSpectatorText.text);
+    Vector3 c = circle.position;
+    foreach (var (size, offset) in new[] { (900f, 281.8f), (450f, 225f), (225f, 112.5f) }) {
+      Until(() => d.backgroundColor.color == d.activeColor, w.scene);
+      Until(() => d.backgroundColor.color == d.waitingColor, w.scene);
+      Assert.Equal(new Vector3(size, 100, size), circle.localScale);
+      Assert.Equal(-150, circle.position.y);
+      Assert.InRange((circle.position - c).magnitude, 0, offset + 0.01f);
+      c = circle.position;
+    }
+    w.Seconds(5);
+    Assert.Equal(225, circle.localScale.x);
+  }
+
+  [Fact]
+  public void StormHurtsTheLocalPlayerOutsideEachSecondOneMoreAfterEachShrink() {
+    var w = Game(null, 1, 60, 1);
+    var d = w.Find<CircleTimeDisplay>();
+    var circle = w.Find<CircleScript>().transform.parent;
+    var smog = w.Find<CircleScript>().smog;
+    Until(() => circle.position.x != 0, w.scene);
+    float side = MathF.Sign(circle.position.x);
+    var p = Spawn(w, -480 * side);
+    float Drop() {
+      float h = p.playerHealth;
+      Until(() => p.playerHealth != h, w.scene);
+      return h - p.playerHealth;
+    }
+    Until(() => p.inStorm, w.scene);
+    w.Seconds(0.4f);
+    Assert.Equal(100, p.playerHealth);
+    w.Seconds(0.2f);
+    Assert.Equal(99, p.playerHealth);
+    w.Seconds(1);
+    Assert.Equal(98, p.playerHealth);
+    Assert.True(smog.activeSelf);
+    Until(() => d.backgroundColor.color == d.waitingColor, w.scene);
+    Drop();
+    Assert.Equal(2, Drop());
+    w.scene.input.axes["Horizontal"] = side;
+    w.scene.input.held.Add(KeyCode.LeftShift);
+    w.Seconds(22);
+    w.scene.input.axes.Clear();
+    float health = p.playerHealth;
+    w.Seconds(2);
+    Assert.Equal(health, p.playerHealth);
+    Assert.False(smog.activeSelf);
+  }
+
+  [Fact]
+  public void OtherClientShowsTheMastersCountdownAndShrinksToItsCentre() {
+    var room = new Room();
+    var w = new[] { Game(room, 5, 60), Game(room, 5, 60) };
+    var s = S(w);
+    Play.Frames(3, s);
+    Assert.All(w, x => Assert.Equal("0:04", x.Find<CircleTimeDisplay>().circleTimerGameplayText.text));
+    var circles = w.Select(x => x.Find<CircleScript>().transform.parent).ToArray();
+    Until(() => circles[0].position.x != 0, s);
+    var b = Spawn(w[1], -480 * MathF.Sign(circles[0].position.x));
+    Play.Seconds(61, s);
+    Assert.True((circles[0].position - circles[1].position).magnitude < 0.01f);
+    Assert.Equal(900, circles[1].localScale.x);
+    Assert.True(b.inStorm && b.playerHealth < 100);
+    Assert.False(w[0].In(() => Object.FindObjectOfType<PlayerBase>()).inStorm);
+  }
+}
