@@ -9,7 +9,6 @@ namespace UnityEngine {
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
     public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
     public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-    public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
     public override string ToString() => $"({x:F2}, {y:F2})";
   }
 
@@ -38,7 +37,6 @@ namespace UnityEngine {
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
   }
 

@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-  public enum ForceMode { Force, Impulse }
+  public enum ForceMode { Impulse }
 
   public abstract class Collider : Component {
     public bool isTrigger;
@@ -64,11 +64,11 @@ namespace UnityEngine {
     public Vector3 velocity;
     public float mass = 1;
     public bool useGravity = true, isKinematic;
-    public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force / mass : force * Time.deltaTime / mass;
+    public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
   }
 
   public static class Physics {
-    public static Vector3 gravity = new(0, -9.81f, 0);
+    static readonly Vector3 gravity = new(0, -9.81f, 0);
 
     static IEnumerable<Collider> Colliders(Scene scene) =>
       scene.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToArray();

@@ -22,7 +22,7 @@ namespace UnityEngine.EventSystems {
   public class StandaloneInputModule : Behaviour { }
 
   public class PointerEventData {
-    public enum InputButton { Left, Right, Middle }
+    public enum InputButton { Left, Right }
     public InputButton button;
     public GameObject pointerEnter;
   }
