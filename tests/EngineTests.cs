@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 public class EngineTests {
   [Fact]
-  public void PlayerBaseWalksSprintsTurnsAndLocksTheCursor() {
+  public void PlayerBaseWalksSprintsJumpsTurnsAndLocksTheCursor() {
     var w = World.Offline();
     w.scene.input.axes["Vertical"] = 1;
     w.Seconds(1);
@@ -29,10 +29,21 @@ public class EngineTests {
     var pivot = GameObject.FindGameObjectWithTag("Camera Pivot").transform;
     Assert.Equal(90, w.player.transform.eulerAngles.y, 1);
     Assert.Equal(45, pivot.eulerAngles.x, 1);
+    Assert.Equal(w.player.transform.position + Vector3.up, pivot.position);
+    w.Tap("Jump");
+    Assert.True(w.player.inAir && w.player.GetComponent<Animator>().GetBool("Jump"));
+    w.Seconds(1.5f);
+    Assert.False(w.player.inAir);
+    Assert.Equal(1, w.player.transform.position.y, 3);
     w.Tap(0);
     Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
     w.Tap(KeyCode.Escape);
     Assert.Equal(CursorLockMode.None, Cursor.lockState);
+    w.Tap(0);
+    w.Find<MapScript>().OpenMapForPlayerToChooseLocationForDrop();
+    w.Frames(1);
+    Assert.Equal(CursorLockMode.None, Cursor.lockState);
+    w.Find<MapScript>().CloseMapForPlayerToChooseLocationForDrop();
   }
 
   [Fact]
