@@ -51,10 +51,9 @@ namespace UnityEngine.SceneManagement {
       current = this;
       frameCount++;
       // Start comes before the network dispatch (as in the engine), and again for what the messages made.
-      for (int pass = 0; pass < 2; pass++) {
-        foreach (var b in Behaviours()) if (!b.started) { b.started = true; MonoBehaviour.Call(b, "Start"); }
-        if (pass == 0) beforeFrame?.Invoke(this);
-      }
+      StartNew();
+      beforeFrame?.Invoke(this);
+      StartNew();
       Physics.Simulate(this);
       Send("Update");
       foreach (var a in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToArray()) a.Fire(frameCount);
@@ -65,6 +64,10 @@ namespace UnityEngine.SceneManagement {
       destroyQueue.Clear();
       if (pendingLoad != null) Load();
       input.EndFrame();
+    }
+
+    void StartNew() {
+      foreach (var b in Behaviours()) if (!b.started) { b.started = true; MonoBehaviour.Call(b, "Start"); }
     }
 
     MonoBehaviour[] Behaviours() =>
