@@ -28,7 +28,6 @@ public class ItemDisplays : MonoBehaviour, IPointerClickHandler {
   }
 
   public void RemoveItem(int slot) {
-    if (slot < 0 || slot >= slots.Length) return;
     if (icons[slot]) Destroy(icons[slot]);
     icons[slot] = null;
     slots[slot].color = Color.white;
