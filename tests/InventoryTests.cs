@@ -14,8 +14,8 @@ public class InventoryTests {
   static T On<T>(World w, Component c) where T : Component =>
     w.In(() => PhotonView.Find(c.GetComponent<PhotonView>().ViewID).GetComponent<T>());
 
-  static WandScript NetWand(World w, int i) =>
-    w.In(() => PhotonNetwork.InstantiateSceneObject("Wands/" + World.P.wands[i].name, Vector3.zero, Quaternion.identity)).GetComponent<WandScript>();
+  static WandScript NetWand(World w, int i, float z = 0) =>
+    w.In(() => PhotonNetwork.InstantiateSceneObject("Wands/" + World.P.wands[i].name, new Vector3(0, 0, z), Quaternion.identity)).GetComponent<WandScript>();
 
   static void Taps(World w, params KeyCode[] keys) {
     foreach (var k in keys) { w.Tap(k); w.Frames(1); }
@@ -61,6 +61,8 @@ public class InventoryTests {
     var seen = On<WandScript>(b, first);
     Assert.Equal(copy.rightHand, seen.transform.parent);
     Assert.Equal(seen.gameObject, copy.activeItem);
+    AssertSlots(a.Find<ItemDisplays>(), first);
+    AssertSlots(b.Find<ItemDisplays>());
     var second = NetWand(a, 1);
     Step(ws);
     Step(ws, KeyCode.R);
@@ -74,6 +76,26 @@ public class InventoryTests {
     Assert.Null(copy.activeItem);
     Step(ws, KeyCode.Q);
     Assert.Equal(On<WandScript>(b, second).gameObject, copy.activeItem);
+    // B's pickup shows in B's HUD alone.
+    var own = NetWand(b, 2, 10);
+    Step(ws);
+    Play.Tap(b.scene, KeyCode.R, a.scene, b.scene);
+    AssertSlots(b.Find<ItemDisplays>(), own);
+    AssertSlots(a.Find<ItemDisplays>(), second);
+    // A right click on A's HUD slot drops A's wand on every client.
+    var hud = a.Find<ItemDisplays>();
+    hud.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Right, pointerEnter = hud.slots[0].gameObject });
+    Step(ws);
+    Assert.Null(second.transform.parent);
+    Assert.Null(On<WandScript>(b, second).transform.parent);
+    Assert.Null(copy.activeItem);
+    // A late client opening its drop map leaves A's locked cursor locked.
+    Step(ws, 0);
+    var late = Scenes.Game(World.P);
+    a.In(() => PhotonNetwork.CurrentRoom).Join(late);
+    Play.Frames(2, a.scene, b.scene, late);
+    Assert.True(World.In(late, () => MapScript.toggleMap));
+    Assert.Equal(CursorLockMode.Locked, a.In(() => Cursor.lockState));
   }
 
   [Fact]

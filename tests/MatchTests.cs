@@ -7,7 +7,6 @@ using Object = UnityEngine.Object;
 
 public class MatchTests {
   static World Game() {
-    MapScript.toggleMap = false;
     var w = new World { scene = Scenes.Game(World.P) };
     var s = w.Find<StartMatch>();
     (s.minWands, s.maxWands) = (3, 4);
@@ -72,13 +71,27 @@ public class MatchTests {
     var ids = ws.Select(w => w.In(Object.FindObjectsOfType<WandScript>).Select(x => x.photonView.ViewID).OrderBy(i => i).ToArray()).ToArray();
     Assert.Equal(4, ids[0].Length);
     Assert.Equal(ids[0], ids[1]);
-    Play.Seconds(10.1f, a, b);
-    Play.Frames(1, a, b);
+    // A client joining 5 s later keeps its own map open after the others close theirs.
+    Play.Seconds(5, a, b);
+    var late = Game();
+    room.Join(late.scene);
+    Scene[] all = { a, b, late.scene };
+    late.scene.input.mouse = Play.MapPoint(new Vector3(-300, 0, 100));
+    Play.Tap(late.scene, 0, all);
+    Play.Seconds(5.1f, all);
+    late.scene.input.mouse = Play.MapPoint(new Vector3(100, 0, -200));
+    Play.Tap(late.scene, 0, all);
+    Play.Frames(1, all);
     PlayerBase[] pa = Players(a), pb = Players(b);
     Assert.Equal(pa.Select(p => p.photonView.ViewID), pb.Select(p => p.photonView.ViewID));
     Assert.Equal(new[] { true, false }, pa.Select(p => p.photonView.IsMine));
     Assert.Equal(new[] { false, true }, pb.Select(p => p.photonView.IsMine));
     Assert.All(ws, w => Assert.Equal(2, w.Find<PlayersRemainingDisplay>().GetRemainingPlayers()));
+    Assert.True(World.In(late.scene, () => MapScript.toggleMap));
+    Play.Seconds(5, all);
+    var own = Players(late.scene).Single(p => p.photonView.IsMine).transform.position;
+    Near(new Vector3(100, own.y, -200), own, 0.01f);
+    Assert.InRange(own.y, 100, 150);
   }
 
   [Fact]

@@ -27,7 +27,6 @@ public class RoundTests {
 
   /// <summary>A game scene with its match start held back and the given storm times, in the room if any.</summary>
   static World Game(Room room, params int[] times) {
-    MapScript.toggleMap = false;
     var w = new World { scene = Scenes.Game(World.P) };
     w.In(() => Object.FindObjectOfType<StartMatch>().enabled = false);
     if (times.Length > 0) w.Find<CircleScript>().stormTimes = times.ToList();

@@ -19,7 +19,6 @@ public class World {
   /// <summary>An offline game scene whose match start is held back, with the local player standing
   /// on the ground at the given point.</summary>
   public static World Offline(float x = 0, float z = 0) {
-    MapScript.toggleMap = false;
     var w = new World { scene = Scenes.Game(P) };
     Object.FindObjectOfType<StartMatch>().enabled = false;
     w.player = Object.Instantiate(P.player, new Vector3(x, 1, z), Quaternion.identity).GetComponent<PlayerBase>();
@@ -30,7 +29,6 @@ public class World {
   /// <summary>Clients joined to one room, each with its game scene and its own player spawned
   /// through the network, 10 apart along z.</summary>
   public static World[] Room(int clients) {
-    MapScript.toggleMap = false;
     var room = new Room();
     var worlds = Enumerable.Range(0, clients).Select(_ => new World { scene = Scenes.Game(P) }).ToArray();
     foreach (var w in worlds) {

@@ -1,14 +1,21 @@
 // Stand-in for the Unity engine's scenes and frame loop, and for the per-scene services the
 // scripts read: Time, Input, Cursor, Screen, Debug. The host builds scenes, sets input and runs
-// frames; several scenes can run side by side (one per network client).
+// frames; several scenes can run side by side (one per network client). Each scene keeps its own
+// values of the game scripts' static fields (the writable static fields of MonoBehaviour classes
+// outside the stand-ins), put in place whenever it becomes the running one, as if each client ran
+// in its own process; a new scene starts from the fields' initial values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.SceneManagement {
   public class Scene {
     public string name;
-    internal static Scene current;
+    static Scene running, holder;
+    static readonly Dictionary<FieldInfo, object> initial = new();
+    static int assemblies;
+    readonly Dictionary<FieldInfo, object> statics = new();
     static readonly Dictionary<string, Action> builders = new();
     /// <summary>Runs at the start of each scene's frame: the network stand-in delivers messages here.</summary>
     internal static Action<Scene> beforeFrame;
@@ -27,6 +34,33 @@ namespace UnityEngine.SceneManagement {
     public CursorLockMode cursorLockState;
 
     public Scene(string name) { this.name = name; }
+
+    /// <summary>The running scene; setting it puts its values of the game scripts' statics in place.</summary>
+    internal static Scene current {
+      get => running;
+      set {
+        running = value;
+        if (value == null || value == holder) return;
+        FindStatics();
+        foreach (var f in initial.Keys) {
+          if (holder != null) holder.statics[f] = f.GetValue(null);
+          f.SetValue(null, value.statics.TryGetValue(f, out var v) ? v : initial[f]);
+        }
+        holder = value;
+      }
+    }
+
+    /// <summary>Notes, with their initial values, the game scripts' static fields in newly loaded assemblies.</summary>
+    static void FindStatics() {
+      Assembly[] loaded = AppDomain.CurrentDomain.GetAssemblies();
+      if (loaded.Length == assemblies) return;
+      assemblies = loaded.Length;
+      string stubs = typeof(MonoBehaviour).Assembly.GetName().Name;
+      foreach (var t in loaded.Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)).SelectMany(a => a.GetTypes()))
+        if (t.IsSubclassOf(typeof(MonoBehaviour)) && !t.ContainsGenericParameters)
+          foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            if (!f.IsInitOnly && !f.IsLiteral && !initial.ContainsKey(f)) initial[f] = f.GetValue(null);
+    }
 
     /// <summary>Registers how the scene of that name is built, for SceneManager.LoadScene.</summary>
     public static void Register(string name, Action build) => builders[name] = build;
