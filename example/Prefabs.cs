@@ -76,7 +76,7 @@ public class Prefabs {
   }
 
   GameObject Player() {
-    var go = Make("player", null, typeof(CharacterController), typeof(Animator), typeof(PhotonView), typeof(PlayerBase), typeof(PlayerRandomizer));
+    var go = Make("player", null, typeof(CharacterController), typeof(Animator), typeof(PhotonView), typeof(PhotonTransformView), typeof(PlayerBase), typeof(PlayerRandomizer));
     go.tag = "Player";
     // The player controller's animation events.
     go.GetComponent<Animator>().events = new() { ["LeftClick"] = "AnimCast", ["Charged"] = "AnimCast", ["Drain"] = "StopDrain" };

@@ -23,6 +23,15 @@ public class RoundTests {
     Play.Frames(2, S(w));
   }
 
+  /// <summary>The player walks forward the given distance.</summary>
+  static void Walk(World[] w, World x, float distance) {
+    Vector3 start = x.player.transform.position;
+    x.scene.input.axes["Vertical"] = 1;
+    Until(() => (x.player.transform.position - start).magnitude >= distance, S(w));
+    x.scene.input.axes.Clear();
+    Play.Frames(1, S(w));
+  }
+
   static string Texts(World w, Func<(TMPro.TMP_Text, TMPro.TMP_Text)> texts) => w.In(() => texts().Item1.text + texts().Item2.text);
 
   /// <summary>A game scene with its match start held back and the given storm times, in the room if any.</summary>
@@ -60,12 +69,15 @@ public class RoundTests {
     w[1].Frames(1);
     w[1].Tap(KeyCode.R);
     w[0].PickUp(0);
+    Walk(w, w[1], 5);
     DefeatB(w);
     Assert.False(held.pickedUp);
     Assert.Null(held.transform.parent);
     Assert.False((bool)w[1].In(() => PhotonNetwork.LocalPlayer.CustomProperties["remaining"]));
     Assert.True(w[1].player.GetComponent<Animator>().GetBool("Defeat"));
     Play.Seconds(3.2f, S(w));
+    var spots = w.Select(x => x.In(() => PhotonView.Find(held.photonView.ViewID).transform.position)).ToArray();
+    Assert.All(spots, s => Assert.InRange((s - spots[1]).magnitude, 0, 1));
     var canvases = w[1].Find<CanvasHandler>();
     Assert.True(canvases.spectatorCanvas.activeSelf && !canvases.gameplayCanvas.activeSelf);
     var a = w[1].In(() => Object.FindObjectsOfType<PlayerBase>().Single(p => p.photonView.OwnerActorNr == 1)).transform;
@@ -74,6 +86,17 @@ public class RoundTests {
     var cam = pivot.GetChild(0);
     Assert.Equal((a.position - cam.position).normalized, cam.forward);
     Assert.All(w, x => Assert.Equal(2, x.In(Object.FindObjectsOfType<PlayerBase>).Length));
+    // A turns and walks on: the others' copies of A follow, and B's camera with them.
+    w[0].scene.input.axes["Mouse X"] = 20;
+    Play.Frames(1, S(w));
+    Walk(w, w[0], 50);
+    Transform mine = w[0].player.transform;
+    foreach (var x in w.Skip(1)) {
+      var copy = x.In(() => PhotonView.Find(w[0].player.photonView.ViewID)).transform;
+      Assert.InRange((copy.position - mine.position).magnitude, 0, 1);
+      Assert.InRange((copy.forward - mine.forward).magnitude, 0, 0.01f);
+    }
+    Assert.Equal(a.position + Vector3.up, pivot.position);
   }
 
   [Fact]

@@ -184,6 +184,21 @@ namespace Photon.Pun {
 
   public class MonoBehaviourPunCallbacks : MonoBehaviourPun { }
 
+  /// <summary>On the owner's client, sends its object's position and rotation each frame to the
+  /// object's copies on the other clients (not buffered).</summary>
+  public class PhotonTransformView : MonoBehaviourPun {
+    void LateUpdate() {
+      Client client = Client.Of(gameObject.scene);
+      if (client.room == null || !photonView.IsMine) return;
+      int id = photonView.ViewID;
+      (Vector3 position, Quaternion rotation) = (transform.position, transform.rotation);
+      client.room.Send(client, id, false, c => {
+        PhotonView v = PhotonView.In(c.scene, id);
+        if (v) (v.transform.position, v.transform.rotation) = (position, rotation);
+      });
+    }
+  }
+
   public static class PunExtensions {
     public static PhotonView GetPhotonView(this GameObject go) => go.GetComponent<PhotonView>();
   }

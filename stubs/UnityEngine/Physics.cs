@@ -63,7 +63,10 @@ namespace UnityEngine {
   public class Rigidbody : Component {
     public Vector3 velocity;
     public float mass = 1;
-    public bool useGravity = true, isKinematic;
+    public bool useGravity = true;
+    bool kinematic;
+    /// <summary>A body made kinematic loses its velocity.</summary>
+    public bool isKinematic { get => kinematic; set { if (value && !kinematic) velocity = Vector3.zero; kinematic = value; } }
     public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
   }
 
