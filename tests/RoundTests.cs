@@ -101,11 +101,20 @@ public class RoundTests {
 
   [Fact]
   public void LastOneStandingWinsAndEveryoneReturnsToTheLauncher() {
-    var w = World.Room(2);
+    var all = World.Room(3);
+    var (c, w) = (all[0], all[1..]);
     string Remaining(World x) => Texts(x, () => {
       var d = Object.FindObjectOfType<PlayersRemainingDisplay>();
       return (d.playersRemainingGameplayText, d.playersRemainingSpectatorText);
     });
+    Assert.All(all, x => Assert.Equal("33", Remaining(x)));
+    // The master leaves between frames, as its button would: the room's objects leave its scene at once.
+    c.Find<GameLogicManager>().ReturnToLobby();
+    Assert.Empty(c.In(Object.FindObjectsOfType<PlayerBase>));
+    Play.Frames(1, S(all));
+    Assert.Equal("Launcher", c.scene.name);
+    Assert.True(w[0].In(() => PhotonNetwork.IsMasterClient));
+    Assert.All(w, x => Assert.Equal(2, x.In(Object.FindObjectsOfType<PlayerBase>).Length));
     Assert.All(w, x => Assert.Equal("22", Remaining(x)));
     foreach (var x in w) x.Tap(0);
     w[0].PickUp(0);
@@ -125,7 +134,7 @@ public class RoundTests {
       Assert.Equal(100, a.playerHealth);
       if (i == 0) Play.Seconds(30, S(w));
     }
-    Assert.All(w, x => {
+    Assert.All(all, x => {
       Assert.Equal("Launcher", x.scene.name);
       Assert.False(x.In(() => PhotonNetwork.IsConnected));
       Assert.NotNull(x.Find<LobbyPanelHandler>());

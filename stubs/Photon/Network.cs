@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN and its cloud server: one in-process room that several clients join,
 // each client running its own engine scene. What a client sends reaches the other clients' inboxes
 // and runs at the start of their next frame, in the order sent; buffered messages are replayed to a
-// client that joins later. A scene in no room is offline.
+// client that joins later. Leaving a room removes the room's networked objects from the leaving
+// client's scene. A scene in no room is offline.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -130,10 +131,15 @@ namespace Photon.Pun {
       UnityEngine.Object.Destroy(view.gameObject);
     }
 
-    /// <summary>Leaves the room: the master role passes on, and this client's objects leave the others' scenes.</summary>
+    /// <summary>Leaves the room: the master role passes on, this client's objects leave the others' scenes,
+    /// and every object made through the network in the room leaves this client's scene.</summary>
     public static void LeaveRoom() {
       Client local = Local;
       Room room = local.room;
+      foreach (var id in room.viewOwners.Keys) {
+        PhotonView v = PhotonView.In(local.scene, id);
+        if (v) Scene.DestroyNow(v.gameObject);
+      }
       room.clients.Remove(local);
       room.Players.Remove(local.player.ActorNumber);
       foreach (var id in room.viewOwners.Where(v => v.Value == local.player.ActorNumber).Select(v => v.Key).ToArray()) room.Remove(local, id);
