@@ -41,6 +41,7 @@ static void Offline(Prefabs prefabs) {
   var player = Mine(game);
   Console.WriteLine($"player spawned at {player.transform.position}; map open: {MapScript.toggleMap}; storm {StormTime(game)}");
   Land(player, game);
+  Play.Frames(1, game);
 
   Play.Tap(game, KeyCode.R);
   Console.WriteLine($"picked up {player.activeItem.name} into slot {player.activeItemNum}, damage {player.activeItem.GetComponent<WandScript>().wand.damage}");

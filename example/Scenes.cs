@@ -99,8 +99,9 @@ public static class Scenes {
     var circle = Make("Storm Circle", null);
     circle.transform.position = new Vector3(0, -150, 0);
     circle.transform.localScale = new Vector3(1500, 100, 1500);
-    var zone = Make("Storm Zone", circle.transform, typeof(BoxCollider), typeof(PhotonView), typeof(CircleScript));
-    (zone.GetComponent<BoxCollider>().isTrigger, zone.GetComponent<BoxCollider>().size) = (true, new Vector3(1, 10, 1));
+    // A round zone: its sphere takes the scale's x and z, its centre raised to the ground.
+    var zone = Make("Storm Zone", circle.transform, typeof(SphereCollider), typeof(PhotonView), typeof(CircleScript));
+    (zone.GetComponent<SphereCollider>().isTrigger, zone.GetComponent<SphereCollider>().center) = (true, new Vector3(0, 1.5f, 0));
     zone.GetComponent<PhotonView>().ViewID = 1;
     var smog = Make("Smog", null);
     smog.SetActive(false);
@@ -127,7 +128,7 @@ public static class Scenes {
       var button = Make("Channel", chat.transform, typeof(RectTransform), typeof(Selectable), typeof(ChannelSelector));
       var label = Make("Label", button.transform, typeof(RectTransform), typeof(Text), typeof(TextButtonTransition));
       label.GetComponent<TextButtonTransition>().Selectable = button.GetComponent<Selectable>();
-      button.GetComponent<ChannelSelector>().Channel = channel;
+      button.GetComponent<ChannelSelector>().SetChannel(channel);
     }
     Add<ChatAppIdCheckerUI>(Make("App Id Checker", null), c => c.Description = Add<Text>(Make("Description", null, typeof(RectTransform))));
     Add<EventSystemSpawner>(Make("Event System Spawner", null));

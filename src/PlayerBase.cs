@@ -867,7 +867,8 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         if (slotIndex >= 0)
             inventory[inventory.IndexOf(item)] = null;
 
-        activeItem = null;
+        if (activeItem == item)
+            activeItem = null;
 
         WandScript wand = item.GetComponent<WandScript>();
         if(wand)

@@ -96,10 +96,9 @@ public class EngineTests {
     new GameObject("Spawner", typeof(EventSystemSpawner));
     var d = Object.FindObjectOfType<ChatAppIdCheckerUI>().Description;
     Assert.StartsWith("<Color=Red>WARNING:</Color>", d.text);
-    sel.SetChannel("news");
-    Assert.Equal("news", sel.GetComponentInChildren<Text>().text);
+    Assert.Equal(new[] { "general", "team" }, Object.FindObjectsOfType<ChannelSelector>().Select(c => c.GetComponentInChildren<Text>().text));
     sel.OnPointerClick(new PointerEventData());
-    Assert.Equal("news", Object.FindObjectOfType<ChatGui>().CurrentChannelText.text);
+    Assert.Equal("general", Object.FindObjectOfType<ChatGui>().CurrentChannelText.text);
     var app = PhotonNetwork.PhotonServerSettings.AppSettings;
     app.AppIdChat = "chat";
     try {

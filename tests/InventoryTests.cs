@@ -142,6 +142,7 @@ public class InventoryTests {
     Taps(w, KeyCode.Q, KeyCode.Q);
     w.Tap(KeyCode.F);
     AssertSlots(hud, a, null, null, d, b);
+    Taps(w, KeyCode.E);
     var click = new PointerEventData { button = PointerEventData.InputButton.Left, pointerEnter = hud.slots[0].gameObject };
     hud.OnPointerClick(click);
     Assert.Equal(a.gameObject, p.inventory[0]);
@@ -150,12 +151,16 @@ public class InventoryTests {
     w.Frames(1);
     Assert.Null(p.inventory[0]);
     Assert.Null(a.transform.parent);
+    Assert.Equal(d.gameObject, p.activeItem);
     AssertSlots(hud, null, null, null, d, b);
+    w.Tap(KeyCode.F);
+    Assert.Null(d.transform.parent);
+    AssertSlots(hud, null, null, null, null, b);
     p.DoDamage(100);
     w.Frames(1);
     AssertSlots(hud);
     Assert.All(p.inventory, Assert.Null);
     w.Seconds(1);
-    Assert.All(new[] { b, d }, x => Assert.True(!x.transform.parent && (x.transform.position - p.transform.position).magnitude > 5));
+    Assert.True(!b.transform.parent && (b.transform.position - p.transform.position).magnitude > 5);
   }
 }

@@ -164,20 +164,22 @@ public class RoundTests {
   }
 
   [Fact]
-  public void StormHurtsTheLocalPlayerOutsideEachSecondOneMoreAfterEachShrink() {
-    var w = Game(null, 1, 60, 1);
+  public void StormHurtsTheLocalPlayerOutsideTheCircleEachSecondOneMoreAfterEachShrink() {
+    var w = Game(null, 5, 60, 1);
     var d = w.Find<CircleTimeDisplay>();
     var circle = w.Find<CircleScript>().transform.parent;
     var smog = w.Find<CircleScript>().smog;
-    Until(() => circle.position.x != 0, w.scene);
-    float side = MathF.Sign(circle.position.x);
-    var p = Spawn(w, -480 * side);
+    var p = Spawn(w, 0, 700);
     float Drop() {
       float h = p.playerHealth;
       Until(() => p.playerHealth != h, w.scene);
       return h - p.playerHealth;
     }
-    Until(() => p.inStorm, w.scene);
+    w.Seconds(1.5f);
+    Assert.Equal(100, p.playerHealth);
+    p.transform.position = new Vector3(600, 1, 600);
+    w.Frames(1);
+    Assert.True(p.inStorm);
     w.Seconds(0.4f);
     Assert.Equal(100, p.playerHealth);
     w.Seconds(0.2f);
@@ -185,13 +187,14 @@ public class RoundTests {
     w.Seconds(1);
     Assert.Equal(98, p.playerHealth);
     Assert.True(smog.activeSelf);
+    // Off the ground, away from where the circle heads, so always outside.
+    Until(() => d.backgroundColor.color == d.activeColor, w.scene);
+    p.transform.position = new Vector3(-600 * MathF.Sign(circle.position.x), 1, -600 * MathF.Sign(circle.position.z));
     Until(() => d.backgroundColor.color == d.waitingColor, w.scene);
     Drop();
     Assert.Equal(2, Drop());
-    w.scene.input.axes["Horizontal"] = side;
-    w.scene.input.held.Add(KeyCode.LeftShift);
-    w.Seconds(22);
-    w.scene.input.axes.Clear();
+    p.transform.position = new Vector3(circle.position.x, 1, circle.position.z);
+    w.Seconds(1);
     float health = p.playerHealth;
     w.Seconds(2);
     Assert.Equal(health, p.playerHealth);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's physics, without rotation in shapes: sphere, box and
-// character-controller colliders, raycasts, trigger messages, a falling Rigidbody and
-// CharacterController.Move, both of which stop on the top of a solid collider below.
+// character-controller colliders, raycasts (through triggers), trigger messages, a falling
+// Rigidbody and CharacterController.Move, both of which stop on the top of a solid collider below.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,12 +88,13 @@ namespace UnityEngine {
       return best;
     }
 
-    /// <summary>The nearest collider the ray hits; one it starts inside is never hit.</summary>
+    /// <summary>The nearest solid collider the ray hits (triggers are passed through, as with the
+    /// physics setting "Queries Hit Triggers" off); one it starts inside is never hit.</summary>
     public static bool Raycast(Ray ray, out RaycastHit hitInfo) {
       hitInfo = default;
       float best = float.MaxValue;
       foreach (var c in Colliders(Scene.current)) {
-        if (c.Contains(ray.origin)) continue;
+        if (c.isTrigger || c.Contains(ray.origin)) continue;
         float d = Distance(c, ray);
         if (d >= 0 && d < best) { best = d; hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c }; }
       }
