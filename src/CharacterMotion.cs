@@ -16,8 +16,8 @@ public class CharacterMotion : MonoBehaviour
     private Vector3 horizontalVelocity = Vector3.zero;
     private Vector3 upwardVelocity = Vector3.zero;
     /// <summary>
-    /// Only its y component carries over between frames, as vertical speed: a jump sets it and
-    /// gravity lowers it.
+    /// Only its y component carries over between frames, as vertical speed: a jump sets it,
+    /// gravity lowers it and standing on the ground clears it.
     /// </summary>
     private Vector3 moveDirection = Vector3.zero;
     private float yRot;
@@ -145,9 +145,11 @@ public class CharacterMotion : MonoBehaviour
         }
 
         // A jump is only possible while grounded; it sets vertical speed to jumpSpeed, which
-        // Update then reduces by gravity.
+        // Update then reduces by gravity. Standing on the ground clears vertical speed, so a walk
+        // off a ledge starts its fall from rest.
         if (characterController.isGrounded)
         {
+            moveDirection.y = 0;
             anim.SetBool("Grounded", true);
             if (Input.GetButton("Jump"))
             {

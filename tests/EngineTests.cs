@@ -51,7 +51,7 @@ public class EngineTests {
     var s = new Scene("Box");
     GameObject p = null;
     s.Build(() => {
-      new GameObject("Box", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+      new GameObject("Box", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(20, 1, 20);
       p = new GameObject("Player", typeof(CharacterController), typeof(Animator), typeof(CharacterMotion));
       p.transform.position = new Vector3(0, 1.5f, 0);
       var m = p.GetComponent<CharacterMotion>();
@@ -68,6 +68,10 @@ public class EngineTests {
     Play.Seconds(1.5f, s);
     Assert.Equal(1.5f, t.position.y, 3);
     Assert.True(anim.GetBool("Grounded"));
+    // Walking off the box's edge at z 10 after standing there, the fall starts from rest.
+    s.input.axes["Vertical"] = 1;
+    Play.Seconds(0.5f, s);
+    Assert.InRange(t.position.y, 0.5f, 1.4f);
   }
 
   [Fact]
