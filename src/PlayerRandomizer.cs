@@ -64,7 +64,7 @@ public class PlayerRandomizer : MonoBehaviour {
     var spawned = Instantiate(
       playerGenerator.generator.hairStyles[hairStyleIndex],
       playerHead.position,
-      Quaternion.Euler(playerGenerator.generator.hairStyles[hairStyleIndex].transform.eulerAngles),
+      playerHead.rotation * playerGenerator.generator.hairStyles[hairStyleIndex].transform.rotation,
       playerHead
     );
     // A hair prefab holds either a skinned mesh on its first child or a plain mesh on its root,

@@ -104,6 +104,9 @@ public class MatchTests {
     Assert.Contains(World.P.hairStyles, h => h.name == hair.name);
     Assert.Contains(hair.GetComponentInChildren<Renderer>().material, World.P.hairColors);
     Assert.Contains(solo.player.GetComponentInChildren<BuildWandRandomizer>().GetComponent<MeshRenderer>().material.mainTexture, World.P.builderTextures);
+    // Hair keeps its place on a head that faces another way.
+    var turned = solo.In(() => Object.Instantiate(World.P.player, Vector3.zero, Quaternion.Euler(0, 90, 0))).GetComponent<PlayerRandomizer>();
+    Assert.Equal(90, turned.playerHead.GetChild(0).eulerAngles.y, 3);
 
     var ws = World.Room(2);
     var late = Scenes.Game(World.P);
