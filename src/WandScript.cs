@@ -83,9 +83,9 @@ public class WandScript : ItemScript {
 
     //Handle item dropping
     if (playerBase.activeItem != null) {
-      // Other clients are told to drop the same item with the same arguments as the local drop
-      // below.
-      if (this.photonView) {
+      // The owner's client tells the other clients to drop the same item with the same arguments
+      // as the local drop below; a client repeating the pickup only drops it here.
+      if (this.photonView && playerBase.photonView.IsMine) {
         this.photonView.RPC("DropItem", RpcTarget.OthersBuffered, playerBase.photonView.Owner.ActorNumber, playerBase.activeItem.GetPhotonView().ViewID, 0.0f, Vector3.zero);
       }
       playerBase.DropItem(playerBase.activeItem, 0.0f, Vector3.zero);
