@@ -41,6 +41,11 @@ public class CircleScript : MonoBehaviour
     /// Centre of the latest shrink, around which the next centre is chosen.
     /// </summary>
     Vector2 lastPoints;
+    /// <summary>
+    /// Set while a shrink runs; a shrink that arrives meanwhile, as replayed buffered calls do,
+    /// waits for it to finish.
+    /// </summary>
+    bool shrinking;
 
     PhotonView view;
     CircleTimeDisplay circleTimeDisplay;
@@ -135,6 +140,12 @@ public class CircleScript : MonoBehaviour
     {
         float timeRef = 0;
 
+        while (shrinking)
+        {
+            yield return null;
+        }
+        shrinking = true;
+
         Vector3 startScale = circle.localScale;
         Vector3 startPos = circle.position;
         lastPoints = circlePoints;
@@ -198,6 +209,7 @@ public class CircleScript : MonoBehaviour
         }
 
         AdjustSize();
+        shrinking = false;
     }
 
     IEnumerator ShrinkCircle()

@@ -204,7 +204,7 @@ public class RoundTests {
   [Fact]
   public void OtherClientShowsTheMastersCountdownAndShrinksToItsCentre() {
     var room = new Room();
-    var w = new[] { Game(room, 5, 60), Game(room, 5, 60) };
+    var w = new[] { Game(room, 5, 5, 300), Game(room, 5, 5, 300) };
     var s = S(w);
     Play.Frames(3, s);
     Assert.All(w, x => Assert.Equal("0:04", x.Find<CircleTimeDisplay>().circleTimerGameplayText.text));
@@ -216,5 +216,12 @@ public class RoundTests {
     Assert.Equal(900, circles[1].localScale.x);
     Assert.True(b.inStorm && b.playerHealth < 100);
     Assert.False(w[0].In(() => Object.FindObjectOfType<PlayerBase>()).inStorm);
+    // A client joining after two shrinks replays them one after the other.
+    Until(() => circles[0].localScale.x == 450, s);
+    var late = Game(room, 5, 5, 300);
+    var lateCircle = late.Find<CircleScript>().transform.parent;
+    Play.Seconds(121, w[0].scene, w[1].scene, late.scene);
+    Assert.Equal(450, lateCircle.localScale.x);
+    Assert.True((circles[0].position - lateCircle.position).magnitude < 0.01f);
   }
 }
