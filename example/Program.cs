@@ -44,6 +44,7 @@ static void Offline(Prefabs prefabs) {
   Play.Frames(1, game);
 
   Play.Tap(game, KeyCode.R);
+  Play.Frames(1, game);
   Console.WriteLine($"picked up {player.activeItem.name} into slot {player.activeItemNum}, damage {player.activeItem.GetComponent<WandScript>().wand.damage}");
   Play.Tap(game, "Fire1");
   Play.Frames(1, game);

@@ -20,6 +20,9 @@ public class WandScript : ItemScript {
 
   public bool hideChildren = true;
 
+  // An R press read in Update waits for the next physics step, whose trigger callbacks see it.
+  private bool pickUpPressed, pickUpInStep;
+
   void Start() {
     base.Start();
     HideParticleEffects();
@@ -28,10 +31,16 @@ public class WandScript : ItemScript {
   // Update is called once per frame
   void Update() {
     base.Update();
+    if (Input.GetKeyDown(KeyCode.R)) pickUpPressed = true;
 
     // While the wand is active, it reasserts itself every frame as the player's wand and spell
     // origin.
     if (isActive) UpdateActiveWand();
+  }
+
+  void FixedUpdate() {
+    pickUpInStep = pickUpPressed;
+    pickUpPressed = false;
   }
 
   void OnTriggerStay(Collider col) {
@@ -40,8 +49,9 @@ public class WandScript : ItemScript {
       // reacts to the key.
       if (col.gameObject.GetPhotonView() && !col.gameObject.GetPhotonView().IsMine) return;
 
-      // GetKeyDown is true only on the frame R goes down, so one press triggers one pickup.
-      if (Input.GetKeyDown(KeyCode.R)) {
+      // A press counts in the first physics step after it, so one press triggers one pickup
+      // however many steps a frame runs.
+      if (pickUpInStep) {
         //initialize values of wand and update inventories/spells
         InitializeWand(col.gameObject);
 

@@ -57,6 +57,7 @@ public class InventoryTests {
     var first = NetWand(a, 0);
     Step(ws);
     Step(ws, KeyCode.R);
+    Step(ws);
     var copy = On<PlayerBase>(b, a.player);
     var seen = On<WandScript>(b, first);
     Assert.Equal(copy.rightHand, seen.transform.parent);
@@ -66,6 +67,7 @@ public class InventoryTests {
     var second = NetWand(a, 1);
     Step(ws);
     Step(ws, KeyCode.R);
+    Step(ws);
     Assert.Equal(On<WandScript>(b, second).gameObject, copy.activeItem);
     Assert.Null(seen.transform.parent);
     Assert.DoesNotContain(seen.gameObject, copy.inventory);
@@ -80,6 +82,7 @@ public class InventoryTests {
     var own = NetWand(b, 2, 10);
     Step(ws);
     Play.Tap(b.scene, KeyCode.R, a.scene, b.scene);
+    Step(ws);
     AssertSlots(b.Find<ItemDisplays>(), own);
     AssertSlots(a.Find<ItemDisplays>(), second);
     // A right click on A's HUD slot drops A's wand on every client.
@@ -122,7 +125,7 @@ public class InventoryTests {
     w.Seconds(2);
     Assert.Equal(Vector3.zero, a.GetComponent<Rigidbody>().velocity);
     Assert.InRange(a.transform.position.y, 0, 4);
-    w.Tap(KeyCode.R);
+    Taps(w, KeyCode.R);
     Assert.Equal(a.gameObject, p.inventory[0]);
   }
 

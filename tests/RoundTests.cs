@@ -68,6 +68,7 @@ public class RoundTests {
     var held = w[1].In(() => PhotonNetwork.InstantiateSceneObject("Wands/Burst Wand", new Vector3(0, 0, 10), Quaternion.identity)).GetComponent<WandScript>();
     w[1].Frames(1);
     w[1].Tap(KeyCode.R);
+    w[1].Frames(1);
     w[0].PickUp(0);
     Walk(w, w[1], 5);
     DefeatB(w);

@@ -56,11 +56,12 @@ public class World {
   public WandScript Wand(int index, float x = 0, float z = 0) =>
     In(() => Object.Instantiate(P.wands[index], new Vector3(x, 0, z), Quaternion.identity)).GetComponent<WandScript>();
 
-  /// <summary>Puts a wand at the player's feet and picks it up with R.</summary>
+  /// <summary>Puts a wand at the player's feet and picks it up with R, in the physics step after the press.</summary>
   public WandScript PickUp(int index) {
     var wand = Wand(index, player.transform.position.x, player.transform.position.z);
     Frames(1);
     Tap(KeyCode.R);
+    Frames(1);
     return wand;
   }
 }

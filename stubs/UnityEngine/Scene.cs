@@ -88,6 +88,8 @@ namespace UnityEngine.SceneManagement {
       StartNew();
       beforeFrame?.Invoke(this);
       StartNew();
+      // One physics step a frame: FixedUpdate, then the simulation and its trigger messages.
+      Send("FixedUpdate");
       Physics.Simulate(this);
       Send("Update");
       foreach (var a in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToArray()) a.Fire(frameCount);
