@@ -96,7 +96,7 @@ public class Prefabs {
     var pb = go.GetComponent<PlayerBase>();
     (pb.neckPivot, pb.rightHand, pb.leftHand, pb.energyBeam) = (neck, right, left, beamLine.GetComponent<LineRenderer>());
     (pb.orb, pb.beam, pb.scatter, pb.burst) = (orb, beam, scatter, burst);
-    (pb.manaRegenVal, pb.refreshRate) = (0.5f, 3);
+    (pb.manaRegenVal, pb.refreshRate) = (10, 3);
     go.GetComponent<PlayerRandomizer>().playerHead = head;
     return go;
   }

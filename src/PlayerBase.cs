@@ -766,7 +766,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             }
             else if (!charging && !autoFire)
             { //mana only regens when not currently autofiring or charging
-                wandMana += manaRegenVal;
+                wandMana += manaRegenVal * Time.deltaTime;
             }
         }
     }

@@ -27,7 +27,7 @@ public class CastingTests {
       Assert.Equal(wand.transform.GetChild(0).position, shot.transform.position);
       Assert.Equal(w.In(() => Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f))).direction * 20, shot.GetComponent<Rigidbody>().velocity);
       // Two frames of regeneration, one cast.
-      Assert.Equal(mana + 2 * w.player.manaRegenVal - 1, w.player.wandMana);
+      Assert.Equal(mana + 2 * w.player.manaRegenVal * Play.Dt - 1, w.player.wandMana);
       var (rot, fwd, z) = (shot.transform.rotation, shot.transform.forward, shot.transform.eulerAngles.z);
       w.Frames(1);
       Assert.NotEqual(rot, shot.transform.rotation);
@@ -109,7 +109,7 @@ public class CastingTests {
     float mana = w.player.wandMana;
     w.player.playerHealth = 40;
     w.Frames(1);
-    Assert.Equal(mana + w.player.manaRegenVal, w.player.wandMana);
+    Assert.Equal(mana + w.player.manaRegenVal * Play.Dt, w.player.wandMana);
     System.Func<string, float> bar = t => ((RectTransform)w.In(() => GameObject.FindGameObjectWithTag(t)).transform).sizeDelta.x;
     Assert.Equal(2.5f * w.player.wandMana, bar("Mana Bar"));
     Assert.Equal(100, bar("Health Bar"));
