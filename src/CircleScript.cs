@@ -46,6 +46,10 @@ public class CircleScript : MonoBehaviour
     /// waits for it to finish.
     /// </summary>
     bool shrinking;
+    /// <summary>
+    /// The local player's damage loop; leaving the zone again stops it before starting anew.
+    /// </summary>
+    Coroutine stormDamage;
 
     PhotonView view;
     CircleTimeDisplay circleTimeDisplay;
@@ -113,7 +117,11 @@ public class CircleScript : MonoBehaviour
                 return;
             }
 
-            StartCoroutine(PlayerInStorm(col.gameObject));
+            if (stormDamage != null)
+            {
+                StopCoroutine(stormDamage);
+            }
+            stormDamage = StartCoroutine(PlayerInStorm(col.gameObject));
         }
     }
 

@@ -208,6 +208,8 @@ namespace UnityEngine {
       return co;
     }
 
+    public void StopCoroutine(Coroutine routine) => routine.done = true;
+
     /// <summary>Calls a message method the engine would call, whatever its visibility; an exception is
     /// logged and the frame goes on, as in the engine.</summary>
     internal static bool Call(MonoBehaviour b, string name, params object[] args) {
@@ -250,7 +252,7 @@ namespace UnityEngine {
 
     /// <summary>Resumes the coroutine if what it waits for is over; it runs at most once a frame.</summary>
     internal void Step(int frameCount) {
-      if (!owner || !owner.gameObject.activeInHierarchy) { done = true; return; }
+      if (done || !owner || !owner.gameObject.activeInHierarchy) { done = true; return; }
       if (frame < frameCount && Time.time >= until && (waitFor == null || waitFor.done)) Advance();
     }
   }
