@@ -200,9 +200,8 @@ public class WandScript : ItemScript {
     var psmain = wand.aura1.GetComponent<ParticleSystem>().main;
     psmain.startColor = wand.aura1Color;
 
-    // The second aura is colored only when the count is exactly 2, and the third only when it is
-    // exactly 3; any other count colors only the first.
-    if (auras == 2) {
+    // The second aura is colored when the count is 2 or more, and the third when it is exactly 3.
+    if (auras >= 2) {
       wand.aura2 = transform.GetChild(1);
       var psmain2 = wand.aura2.GetComponent<ParticleSystem>().main;
       psmain2.startColor = wand.aura2Color;

@@ -166,8 +166,7 @@ public class EngineTests {
     w.gameObject.SendMessage("OnValidate");
     float n = (int)r + 1;
     Assert.Equal((new Color(red, green, blue), n, 20 * n, n, spells), (w.wand.iconColor, w.wand.baseDamage, w.wand.maxDamage, w.wand.damage, w.wand.spellNum));
-    // With three auras the second keeps its colour: only the count's own aura is coloured.
-    Assert.Equal(new[] { w.wand.aura1Color, Color.white, Color.black }, a.Select(c => c.GetComponent<ParticleSystem>().main.startColor));
+    Assert.Equal(new[] { w.wand.aura1Color, Color.black, Color.black }, a.Select(c => c.GetComponent<ParticleSystem>().main.startColor));
     Assert.All(a, c => Assert.Equal(HideFlags.None, c.hideFlags));
     w.wand.damage = 999;
     w.gameObject.SendMessage("OnValidate");
