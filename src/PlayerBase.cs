@@ -706,9 +706,9 @@ public class PlayerBase : MonoBehaviourPunCallbacks
 
             NewActiveItem(inventory[activeItemNum]);
 
-            if (photonView && inventory[activeItemNum] && Photon.Pun.PunExtensions.GetPhotonView(inventory[activeItemNum]))
+            if (photonView && inventory[activeItemNum] && inventory[activeItemNum].GetPhotonView())
             {
-                photonView.RPC("SwitchItem", RpcTarget.OthersBuffered, new object[] { photonView.ViewID, Photon.Pun.PunExtensions.GetPhotonView(inventory[activeItemNum]).ViewID});
+                photonView.RPC("SwitchItem", RpcTarget.OthersBuffered, new object[] { photonView.ViewID, inventory[activeItemNum].GetPhotonView().ViewID});
             }
             else if(photonView && inventory[activeItemNum] == null)
             {
@@ -937,7 +937,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             if (!item)
                 continue;
             
-            if (Photon.Pun.PunExtensions.GetPhotonView(item) && Photon.Pun.PunExtensions.GetPhotonView(item).ViewID == itemID)
+            if (item.GetPhotonView() && item.GetPhotonView().ViewID == itemID)
             {
                 NewActiveItem(item);
                 break;
@@ -1079,7 +1079,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
         for(int i = 0; i < players.Length; ++i)
         {
-            PhotonView playerPhotonView = Photon.Pun.PunExtensions.GetPhotonView(players[i]); // Use PunExtensions for inactive objects
+            PhotonView playerPhotonView = players[i].GetPhotonView(); // Use PunExtensions for inactive objects
 
             if(playerPhotonView && ! playerPhotonView.IsMine)
             {
@@ -1113,7 +1113,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
             for(int i = 0; i < players.Length; ++i)
             {
-                if(Photon.Pun.PunExtensions.GetPhotonView(players[i]).IsMine)
+                if(players[i].GetPhotonView().IsMine)
                 {
                     players[i].GetComponent<PlayerBase>().ProjectileHit(projectileID, VictimID, OwnerViewID, defeated);
                     return;
