@@ -102,7 +102,6 @@ public class CharacterMotion : MonoBehaviour
             anim.SetBool("Run", false);
         }
 
-        Vector3 neckRot = new Vector3(-transform.eulerAngles.y, 0, 0);
         neckPivot.transform.eulerAngles = transform.eulerAngles;
 
         // Gravity lowers vertical speed every frame; with jumpSpeed 10 and gravity 20, a jump

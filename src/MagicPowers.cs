@@ -120,7 +120,6 @@ public class MagicPowers : MonoBehaviour {
 
 	void CheckCastInput (Wand wand)
 	{
-		float multiplier = wand.damage;
 		if (Input.GetButtonDown ("Fire1")) {
 
 			if (playerBase.wandMana > 0) {

@@ -257,7 +257,6 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         playerRotation.y = camPivot.eulerAngles.y;
 
         transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, playerRotation, 1f);
-        Vector3 neckRotation = new Vector3(-transform.eulerAngles.y, 0, 0);
         neckPivot.transform.eulerAngles = transform.eulerAngles;
 
         energyBeam.SetPosition(0, leftHand.transform.position);
@@ -272,7 +271,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
     /// </summary>
     private void MovementInput()
     {
-        sprint = Input.GetKey(KeyCode.LeftShift) ? true : false;
+        sprint = Input.GetKey(KeyCode.LeftShift);
         speed = sprint ? sprintSpeed : startSpeed;
         float magMovement = sprint ? 2f : 1f;
 
@@ -314,8 +313,6 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         horizontalVelocity = Input.GetAxis("Horizontal") * transform.right * speed;
         upwardVelocity = transform.up * moveDirection.y;
         moveDirection = new Vector3(Input.GetAxis("Horizontal") * speed, moveDirection.y, Input.GetAxis("Vertical") * speed);
-
-        bool isMoving = Input.GetAxisRaw("Horizontal") != 0 || Input.GetAxisRaw("Vertical") != 0 ? true : false;
 
         characterController.Move((forwardVelocity + horizontalVelocity + upwardVelocity) * Time.deltaTime);
     }

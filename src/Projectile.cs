@@ -33,7 +33,6 @@ public class Projectile : MonoBehaviour {
       if (playerView && !playerView.IsMine) return;
 
       PlayerBase pb = collision.GetComponent<PlayerBase>();
-      float originalHealth = pb.playerHealth;
       PhotonView ownerView = PhotonView.Find(OwnerViewID);
       bool killed = pb.DoDamage(damage, ownerView ? ownerView.GetComponent<PlayerBase>() : null);
 
