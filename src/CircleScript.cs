@@ -172,7 +172,7 @@ public class CircleScript : MonoBehaviour
                 float stormWaitTime = 60;
                 if (circleNum >= 2)
                 {
-                    stormWaitTime = (float)stormTimes[circleNum];
+                    stormWaitTime = stormTimes[circleNum];
                 }
                 float nextStormTime = stormWaitTime + (PhotonNetwork.IsConnected ? (float)PhotonNetwork.Time : Time.unscaledTime);
                 circleTimeDisplay.SetNextStormTime(nextStormTime);
@@ -183,7 +183,7 @@ public class CircleScript : MonoBehaviour
                 float stormWaitTime = 60;
                 if (circleNum >= 2)
                 {
-                    stormWaitTime = (float)stormTimes[circleNum];
+                    stormWaitTime = stormTimes[circleNum];
                 }
                 float nextStormTime = stormWaitTime + (PhotonNetwork.IsConnected ? (float)PhotonNetwork.Time : Time.unscaledTime);
                 circleTimeDisplay.SetNextStormTime(nextStormTime);
@@ -229,11 +229,11 @@ public class CircleScript : MonoBehaviour
             if (PhotonNetwork.IsConnected && PhotonNetwork.IsMasterClient && view)
             {
                 view.RPC("SetStormTime", RpcTarget.OthersBuffered,
-                    (float)PhotonNetwork.Time + (float)stormTimes[circleNum]);
+                    (float)PhotonNetwork.Time + stormTimes[circleNum]);
 
                 if (circleTimeDisplay)
                 {
-                    circleTimeDisplay.SetNextStormTime((float)PhotonNetwork.Time + (float)stormTimes[circleNum]);
+                    circleTimeDisplay.SetNextStormTime((float)PhotonNetwork.Time + stormTimes[circleNum]);
                 }
 
                 yield return new WaitForSecondsRealtime(stormTimes[circleNum]);
@@ -264,7 +264,7 @@ public class CircleScript : MonoBehaviour
 
                 if (circleTimeDisplay)
                 {
-                    circleTimeDisplay.SetNextStormTime(Time.unscaledTime + (float)stormTimes[circleNum]);
+                    circleTimeDisplay.SetNextStormTime(Time.unscaledTime + stormTimes[circleNum]);
                 }
 
                 yield return new WaitForSecondsRealtime(stormTimes[circleNum]);

@@ -862,7 +862,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         int slotIndex = inventory.IndexOf(item);
 
         if (slotIndex >= 0)
-            inventory[inventory.IndexOf(item)] = null;
+            inventory[slotIndex] = null;
 
         if (activeItem == item)
             activeItem = null;
@@ -893,7 +893,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             {
                 if (direction == Vector3.zero)
                 {
-                    direction = Quaternion.Euler(0, (float)Random.Range(0, 360), 0) * Vector3.forward;
+                    direction = Quaternion.Euler(0, Random.Range(0, 360), 0) * Vector3.forward;
                     direction.y = 1;
                 }
 

@@ -101,8 +101,7 @@ public class StartMatch : MonoBehaviour {
 
   private Vector3 GetSpawnPointFromMapPoint(Vector2 mapPoint) {
 
-    Vector3 spawnPoint = (Vector3)mapPoint;
-    return spawnPoint;
+    return mapPoint;
   }
 
 
