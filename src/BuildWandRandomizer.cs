@@ -9,13 +9,13 @@ using UnityEngine;
 
 public class BuildWandRandomizer : MonoBehaviour
 {
-    GameGenerator playerGenerator;
+    GameGenerator gameGenerator;
     PhotonView view;
 
     private void Awake()
     {
-        playerGenerator = FindObjectOfType<GameGenerator>();
-        if (!playerGenerator)
+        gameGenerator = FindObjectOfType<GameGenerator>();
+        if (!gameGenerator)
         {
             return;
         }
@@ -32,7 +32,7 @@ public class BuildWandRandomizer : MonoBehaviour
 
     void RandomizeBuilder()
     {
-        int index = Random.Range(0, playerGenerator.generator.builderWandTextures.Count);
+        int index = Random.Range(0, gameGenerator.generator.builderWandTextures.Count);
 
         UpdateMaterial(index);
         
@@ -45,7 +45,7 @@ public class BuildWandRandomizer : MonoBehaviour
     void UpdateMaterial(int texIndex)
     {
         Material mat = new Material(Shader.Find("Standard"));
-        mat.mainTexture = playerGenerator.generator.builderWandTextures[texIndex];
+        mat.mainTexture = gameGenerator.generator.builderWandTextures[texIndex];
         GetComponent<MeshRenderer>().material = mat;
     }
 

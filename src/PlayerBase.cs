@@ -879,7 +879,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             }
 
 
-            inventory.RemoveAll(GameObject => GameObject == null);
+            inventory.RemoveAll(slot => slot == null);
             return;
         }
 
